@@ -25,7 +25,7 @@ public class CANbusTests
     [Fact]
     public void SentFramesComeBackThroughTheFilter()
     {
-        can_filter_t filter = new() { num = 1, id = 0x120, mid = 0x7F0, rtr = 1, act = 1 };
+        can_filter_t filter = new() { num = 1, id = 0x120, mid = 0x700, rtr = 1, act = 1 };
         Assert.Equal((0, 1, 1, 1, 1), (CAN_SetCANSpeed(17), CAN_SetCANSpeed(16), CAN_SetCANFilter(ref filter),
             CAN_SetCANSendMessage(ref msg), CAN_SetCANStopTransmit()));
         msg.id = 0x223;
