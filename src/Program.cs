@@ -10,13 +10,13 @@ namespace VTC1910_CAN_Utility
             int major = 0, minor = 0;
             byte version = 0, error = 0;
             can_msg_t msg = new();
+            CAN_Get_DLL_Version(ref major, ref minor);
             if (args.Length < 2 || !Enum.IsDefined(typeof(can_baud_t), args[1]) || CAN_Connect(int.Parse(args[0])) == 0
                 || CAN_ReadFWVersion(ref version) == 0 || CAN_SetCANSpeed((int)Enum.Parse<can_baud_t>(args[1])) == 0)
             {
                 Console.WriteLine("usage: <port> <can_baud_t> [<hex id>#<hex data> ...]");
                 return 1;
             }
-            CAN_Get_DLL_Version(ref major, ref minor);
             Console.WriteLine($"DLL version {major}.{minor}, firmware version {version}");
             foreach (string arg in args[2..])
             {
